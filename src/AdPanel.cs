@@ -11,6 +11,8 @@ public class AdPanel : MonoBehaviour
     {
         // A null argument is passed, so this panel hands no callback to the splash ad.
         PlatformWrapper.GetIns().ShowAdBySplash(null);
+        // The splash moves on by itself after 5 s unless Skip is pressed first.
+        this.Invoke("DelayHiddenPanel", 5f);
     }
 
     // Update is called once per frame

@@ -139,7 +139,7 @@ public class GameData
     /// <summary>
     /// 增加X个题目
     /// </summary>
-    public void UpCurQuestionNumber(int val,Action<bool,int> finishCallback = null)
+    public void UpCurQuestionNumber(int val = 1,Action<bool,int> finishCallback = null)
     {
         Dictionary<string,string> questionInfo = new Dictionary<string, string>();
         // Sends the target number (current plus val), not the delta; for example, at question 7

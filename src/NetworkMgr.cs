@@ -64,12 +64,9 @@ public class NetworkMgr
                     PlayerPrefs.SetInt("dtwzq_userid", response.Data.userId);
                     PlayerPrefs.SetString("dtwzq_user_icon", response.Data.avatarUrl);
                     PlayerPrefs.SetString("dtwzq_user_name", response.Data.nickName);
+                    Debug.Log("222222222222222222222>NetworkMgr userId:" + response.Data.userId.ToString() + ", localUserId:" +
+                              PlayerPrefs.GetInt("dtwzq_userid", 0));
                 }
-            // This line reads response.Data even when the call failed or response is null, so it
-            // runs outside the success check above. The callback below is reached only if it does
-            // not throw.
-            Debug.Log("222222222222222222222>NetworkMgr userId:" + response.Data.userId.ToString() + ", localUserId:" +
-                      PlayerPrefs.GetInt("dtwzq_userid", 0));
             callback?.Invoke(response);
         });
     }

@@ -146,7 +146,7 @@ public class SensorsDataMgr
         Track(SensorsDataMgr.EventType.PAGE_EVENT, properties);
     }
 
-    public void TrackScene(string page_name, string page_moudle, float coin_money, float coin_after_money, string task_condition, string jump_type = null)
+    public void TrackScene(string page_name, string page_moudle, float coin_money = 0, float coin_after_money = 0, string task_condition = null, string jump_type = null)
     {
         TrackScene(page_name, page_moudle, Singleton<SessionHelper>.singleton.GameData.CurQuestionNumber, coin_money, coin_after_money, task_condition, jump_type);
     }

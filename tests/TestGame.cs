@@ -1,0 +1,72 @@
+// Starts the game as the example does, against the server stand-in run in this process on a free port.
+using System;
+using System.Reflection;
+using com.unity3d.player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame
+{
+    public static readonly GameServer.Server Server = new GameServer.Server();
+    public static GameObject Root;
+
+    static TestGame()
+    {
+        var url = "http://localhost:" + Server.Start(0);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+        Environment.SetEnvironmentVariable("GAME_LOGIC_SERVER_URL", url);
+    }
+
+    public static SessionHelper Session => Singleton<SessionHelper>.singleton;
+
+    /// <summary>A new start of the game with a new player: the scene built and activated, the splash shown.</summary>
+    public static void Start(string weChatCode = null)
+    {
+        Player.Reset();
+        typeof(Singleton<SessionHelper>).GetField("s_singleton", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        UnityWrapper.WeChatCode = weChatCode ?? "test_" + Guid.NewGuid().ToString("N");
+        Root = SceneBuilder.Build();
+        Root.SetActive(true);
+        Player.Settle();
+    }
+
+    /// <summary>From the start through splash, privacy and WeChat login to the quiz tab.</summary>
+    public static void Login(string weChatCode = null)
+    {
+        Start(weChatCode);
+        Click("AdPanel/btn_skip");
+        Click("PrimatePanel/btn_agree");
+        Click("LoginPanel/btn_wechat");
+        Player.Settle();
+    }
+
+    public static void Click(string path)
+    {
+        Commands.Click(Root, path);
+    }
+
+    public static T Get<T>(string path)
+    {
+        return Root.transform.Find(path).GetComponent<T>();
+    }
+
+    public static string Text(string path)
+    {
+        return Get<Text>(path).text;
+    }
+
+    public static bool Shown(string path)
+    {
+        return Root.transform.Find(path).gameObject.activeInHierarchy;
+    }
+
+    public static GameServer.Player ServerPlayer => Server.FindPlayerByCode(UnityWrapper.WeChatCode);
+
+    public static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+}
