@@ -25,12 +25,31 @@ public static class TestGame
     /// <summary>A new start of the game with a new player: the scene built and activated, the splash shown.</summary>
     public static void Start(string weChatCode = null)
     {
-        Player.Reset();
-        typeof(Singleton<SessionHelper>).GetField("s_singleton", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        UnityWrapper.WeChatCode = weChatCode ?? "test_" + Guid.NewGuid().ToString("N");
+        Reset(weChatCode);
         Root = SceneBuilder.Build();
         Root.SetActive(true);
         Player.Settle();
+    }
+
+    /// <summary>A new start of the player with no scene, and a new player unless a code is given.</summary>
+    public static void Reset(string weChatCode = null)
+    {
+        Player.Reset();
+        typeof(Singleton<SessionHelper>).GetField("s_singleton", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        UnityWrapper.WeChatCode = weChatCode ?? "test_" + Guid.NewGuid().ToString("N");
+    }
+
+    /// <summary>The login chain through NetworkMgr and SessionHelper, with no scene; true once loaded.</summary>
+    public static bool LoginByNetwork(string weChatCode = null)
+    {
+        Reset(weChatCode);
+        NetworkMgr.GetIns().DoWXLogin(UnityWrapper.WeChatCode, null);
+        Player.Settle();
+        Session.LoadLocalData();
+        bool loaded = false;
+        Session.LoadData(ok => loaded = ok);
+        Player.Settle();
+        return loaded;
     }
 
     /// <summary>From the start through splash, privacy and WeChat login to the quiz tab.</summary>
