@@ -583,9 +583,7 @@ public class AskAndAnswerPanel : MonoBehaviour, IUser, IGameData, GameTabPanel.I
     // 查询当前 question id
     protected int QueryCurQuestionId()
     {
-        // The current question is picked by CurQuestionNumber, whereas previous/next use
-        // CurQuestionIdx, so the two counters decide different lookups.
-        var destQuestionIdx = Singleton<SessionHelper>.singleton.GameData.CurQuestionNumber;
+        var destQuestionIdx = Singleton<SessionHelper>.singleton.GameData.CurQuestionIdx;
         if ((mAllQuestionIds.Length <= destQuestionIdx) || (destQuestionIdx < 0))
         {
             destQuestionIdx = 0;

@@ -91,7 +91,8 @@ namespace UnityEngine
         public static void Settle()
         {
             Frame();
-            for (int i = 0; i < 200 && !IsQuit && (PendingWork.Count > 0 || mScheduled.Any(s => s.Due <= Time + StepSeconds + 1e-6)); i++)
+            for (int i = 0; i < 200 && !IsQuit && (PendingWork.Count > 0 || mScheduled.Any(s => s.Due <= Time + StepSeconds + 1e-6)
+                || AllActive().Any(go => go.Components.OfType<MonoBehaviour>().Any(b => b.mAwoken && !b.mStarted))); i++)
             {
                 Frame();
             }

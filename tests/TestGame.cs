@@ -62,6 +62,23 @@ public static class TestGame
         Player.Settle();
     }
 
+    /// <summary>What the game prints to the console while the action runs.</summary>
+    public static string Output(Action action)
+    {
+        var saved = Console.Out;
+        var writer = new System.IO.StringWriter();
+        Console.SetOut(writer);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(saved);
+        }
+        return writer.ToString();
+    }
+
     public static void Click(string path)
     {
         Commands.Click(Root, path);
