@@ -116,7 +116,7 @@ public class AudioMgr : MonoBehaviour
     // 停止问题
     public void StopQuestion()
     {
-        this.PauseQuestion();
+        mQUestionAudioSource?.Stop();
         mCurPlayTag = null;
     }
 

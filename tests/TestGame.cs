@@ -56,6 +56,7 @@ public static class TestGame
     public static void Login(string weChatCode = null)
     {
         Start(weChatCode);
+        Player.Wait(UnityWrapper.AdSeconds);
         Click("AdPanel/btn_skip");
         Click("PrimatePanel/btn_agree");
         Click("LoginPanel/btn_wechat");
@@ -97,6 +98,18 @@ public static class TestGame
     public static bool Shown(string path)
     {
         return Root.transform.Find(path).gameObject.activeInHierarchy;
+    }
+
+    public const string Quiz = "GameTabPanel/AskAndAnswerPanel";
+
+    public static AskAndAnswerPanel QuizPanel => Get<AskAndAnswerPanel>(Quiz);
+
+    /// <summary>Taps the right or the wrong answer and waits for the result dialog.</summary>
+    public static void Answer(bool right)
+    {
+        var correct = Field<Transform>(QuizPanel, "mCurCorrectAnswerItem").gameObject.name;
+        Click(Quiz + "/" + (right == (correct == "AnswerItem1") ? "AnswerItem1" : "AnswerItem2"));
+        Player.Wait(2);
     }
 
     public static GameServer.Player ServerPlayer => Server.FindPlayerByCode(UnityWrapper.WeChatCode);
