@@ -173,8 +173,8 @@ public static class SceneBuilder
         Btn("Prefabs/CustomWithdrawItem", item.OnClickItem, null);
         item.ValueTxt = Label("Prefabs/CustomWithdrawItem/txt_value", "");
         item.TipTxt = Label("Prefabs/CustomWithdrawItem/txt_tip", "");
-        item.SelectedFlag = Node("Prefabs/CustomWithdrawItem/img_selected");
-        item.OkFlag = Node("Prefabs/CustomWithdrawItem/img_ok");
+        item.SelectedFlag = Node("Prefabs/CustomWithdrawItem/img_selected", false);
+        item.OkFlag = Node("Prefabs/CustomWithdrawItem/img_ok", false);
         Label("Prefabs/CustomWithdrawItem/img_ok/txt_ok", "已提现");
         me.CustomWithdrawItemPrefab = item.gameObject;
         historyView.HistoryItemPrefab = Node("Prefabs/HistoryItem");

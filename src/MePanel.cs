@@ -293,8 +293,8 @@ public class MePanel : MonoBehaviour, IUser, IGameData, GameTabPanel.IGameTabAct
             Singleton<SessionHelper>.singleton.CashConvertToCoin(mCurCustomWithdrawLevelItem.price),
             mCurCustomWithdrawLevelItem.price );
         
-        // price is in yuan while UserBalance is in cents, as used by SetUserBalanceValue.
-        if (mCurCustomWithdrawLevelItem.price > Singleton<SessionHelper>.singleton.User.UserBalance)
+        // price is in yuan; UserBalance is in cents, so it is compared in yuan.
+        if (mCurCustomWithdrawLevelItem.price > Singleton<SessionHelper>.singleton.User.UserBalance / 100.0f)
         {
             ToastManager.GetInstance().CreatToast(string.Format("现金余额不足，继续游戏赚取更多现金"));
             return;
@@ -372,13 +372,9 @@ public class MePanel : MonoBehaviour, IUser, IGameData, GameTabPanel.IGameTabAct
         });
     }
 
-    /// <summary>
-    /// This prints the raw value, without the cent-to-yuan formatting that SetUserBalanceValue
-    /// applies.
-    /// </summary>
     void IUser.OnUserBalanceChanged(float val)
     {
-        BalanceValueTxt.text = val.ToString();
+        SetUserBalanceValue(val);
     }
 
     void IUser.OnUserLVChanged(float val)

@@ -15,7 +15,7 @@ public class ServerTests
     [Fact]
     public void LoginKeepsTheTokenItIssued()
     {
-        TestGame.Reset();
+        TestGame.Start();
         var response = Answer<WXLoginModel>(cb => NetworkMgr.GetIns().DoWXLogin(com.unity3d.player.UnityWrapper.WeChatCode, cb));
         Assert.Equal(0, response.Code);
         Assert.Equal(TestGame.ServerPlayer.token, PlayerPrefs.GetString("dtwzq_token"));

@@ -31,18 +31,18 @@ public static class TestGame
         Player.Settle();
     }
 
-    /// <summary>A new start of the player with no scene, and a new player unless a code is given.</summary>
-    public static void Reset(string weChatCode = null)
+    /// <summary>A new start of the player with no scene yet, and a new player unless a code is given.</summary>
+    static void Reset(string weChatCode = null)
     {
         Player.Reset();
         typeof(Singleton<SessionHelper>).GetField("s_singleton", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         UnityWrapper.WeChatCode = weChatCode ?? "test_" + Guid.NewGuid().ToString("N");
     }
 
-    /// <summary>The login chain through NetworkMgr and SessionHelper, with no scene; true once loaded.</summary>
+    /// <summary>The login chain through NetworkMgr and SessionHelper, the scene left on the splash; true once loaded.</summary>
     public static bool LoginByNetwork(string weChatCode = null)
     {
-        Reset(weChatCode);
+        Start(weChatCode);
         NetworkMgr.GetIns().DoWXLogin(UnityWrapper.WeChatCode, null);
         Player.Settle();
         Session.LoadLocalData();
@@ -87,7 +87,7 @@ public static class TestGame
 
     public static T Get<T>(string path)
     {
-        return Root.transform.Find(path).GetComponent<T>();
+        return Commands.Find(Root, path).GetComponent<T>();
     }
 
     public static string Text(string path)
@@ -97,7 +97,7 @@ public static class TestGame
 
     public static bool Shown(string path)
     {
-        return Root.transform.Find(path).gameObject.activeInHierarchy;
+        return Commands.Find(Root, path).gameObject.activeInHierarchy;
     }
 
     public const string Quiz = "GameTabPanel/AskAndAnswerPanel";
