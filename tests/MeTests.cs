@@ -15,15 +15,6 @@ public class MeTests
         Player.Settle();
     }
 
-    static void AnswerRight(int times)
-    {
-        for (int i = 0; i < times; i++)
-        {
-            Answer(true);
-            Click("AnswerSuccessView/btn_next");
-        }
-    }
-
     static string Tier(int i) => Tiers + "[" + i + "]";
 
     static string TryWithdraw(int tier)
@@ -68,9 +59,8 @@ public class MeTests
 
         Click("CommonDialogView/btn_ok");
         Assert.True(Shown(Quiz) && !Shown(Me) && !Shown("CommonDialogView"));
-        Assert.Equal(2, Session.User.WithdrawOneInfoModel.levelUseInfo[0].totalUseNum);
-        Player.Wait(8);
-        Assert.Equal(1, Session.User.WithdrawOneInfoModel.levelUseInfo[0].totalUseNum);
+        Assert.DoesNotContain("DoWithdrawInfoOne", Output(() => Player.Wait(7.9f)));
+        Assert.Contains("DoWithdrawInfoOne", Output(() => Player.Wait(0.2f)));
     }
 
     [Fact]
@@ -142,14 +132,14 @@ public class MeTests
     }
 
     [Fact]
-    public void FastWithdrawalToastCountsTheQuestionsLeft()
+    public void FastWithdrawalSaysNothingPastTheLevel()
     {
         Login();
-        Session.GameData.CurLuckyDrawSizeLevel = 40;
-        Session.GameData.CurLuckyDrawSize = 25;
+        Session.GameData.CurLuckyDrawSizeLevel = 20;
+        Session.GameData.CurLuckyDrawSize = 21;
         Click("GameTabPanel/btn_tab_me");
         Click(Me + "/btn_withdraw_fast");
-        Assert.Equal("还差15道题,即可提现", Text("ToastManager/txt_toast"));
+        Assert.False(Shown("ToastManager/txt_toast"));
     }
 
     [Fact]

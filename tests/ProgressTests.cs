@@ -8,15 +8,10 @@ public class ProgressTests
     public void ProgressComesBackAtTheNextLogin()
     {
         Login();
-        for (int i = 0; i < 3; i++)
-        {
-            Answer(true);
-            Click("AnswerSuccessView/btn_next");
-        }
+        AnswerRight(3);
         Answer(false);
         Click("AnswerFailedView/btn_continue");
-        Answer(true);
-        Click("AnswerSuccessView/btn_next");
+        AnswerRight(1);
         Session.GameData.SetTaskItemFinishedFlag(2, true);
         Player.Settle();
         var code = com.unity3d.player.UnityWrapper.WeChatCode;

@@ -64,13 +64,7 @@ public class QuizRuleTests
     public void AdAnswersCountOnlyForTheirOwnAdAndAVisibleView()
     {
         Login();
-        for (int i = 0; i < 5; i++)
-        {
-            Answer(true);
-            Click("AnswerSuccessView/btn_next");
-        }
-        Answer(true);
-        Click("AnswerSuccessView/btn_next");
+        AnswerRight(6);
         float before = ServerPlayer.coin;
         long videoId = Field<long>(QuizPanel, "mLastVideoAdId");
         var wrapper = GameObject.Find("PlatformWrapper");

@@ -55,11 +55,7 @@ public class QuizTests
     public void FullFiveStepCycleTurnsContinueIntoADoubledVideo()
     {
         Login();
-        for (int i = 0; i < 5; i++)
-        {
-            Answer(true);
-            Click("AnswerSuccessView/btn_next");
-        }
+        AnswerRight(5);
         Assert.True(Session.GameData.IsReachCorrectSizeFive());
         float before = ServerPlayer.coin;
         Answer(true);

@@ -112,6 +112,16 @@ public static class TestGame
         Player.Wait(2);
     }
 
+    /// <summary>Answers right and continues, the given number of times.</summary>
+    public static void AnswerRight(int times)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            Answer(true);
+            Click("AnswerSuccessView/btn_next");
+        }
+    }
+
     public static GameServer.Player ServerPlayer => Server.FindPlayerByCode(UnityWrapper.WeChatCode);
 
     public static T Field<T>(object target, string name)
