@@ -33,6 +33,7 @@ public class MeTests
         Assert.Equal("玩家" + ServerPlayer.userId, Text(Me + "/txt_name"));
         Assert.Equal("1.25元", Text(Me + "/txt_balance"));
         Assert.Equal("1", Text(Me + "/txt_level"));
+        Assert.NotNull(Get<Image>(Me + "/img_icon").sprite);
         Assert.Equal(6, Enumerable.Range(1, 6).Count(i => Shown(Tier(i))));
         Assert.Equal(new[] { "新人专享", "新人专享", "仅一次", "仅一次", "仅一次", "仅一次" }, Enumerable.Range(1, 6).Select(i => Text(Tier(i) + "/txt_tip")));
         Assert.True(Shown(Tier(1) + "/img_selected"));
