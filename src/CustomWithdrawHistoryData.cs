@@ -4,7 +4,6 @@
 public class CustomWithdrawHistoryData
 {
     public int withdrawId;
-    public int levelId;
     public int totalPrice;
     public int payStatus;
     public string createdAt;

@@ -14,7 +14,6 @@ public class TipsView : MonoBehaviour
     public Text Tip1Txt;
     public Text Tip2Txt;
 
-    protected TTipsViewType mViewType;
     protected Action mTimeoutCallback;
 
     public void Show(TTipsViewType viewType)
@@ -27,7 +26,6 @@ public class TipsView : MonoBehaviour
     /// </summary>
     public void Show(TTipsViewType viewType, float timeoutS, Action timeoutCallback)
     {
-        mViewType = viewType;
         mTimeoutCallback = timeoutCallback;
         Tip2Txt.gameObject.SetActive(viewType == TTipsViewType.REWARD);
         SetVisible(true);

@@ -105,7 +105,7 @@ namespace UnityEngine.Networking
     {
         public static Texture2D GetContent(UnityWebRequest www)
         {
-            return new Texture2D { mData = www.downloadHandler.data };
+            return new Texture2D();
         }
     }
 

@@ -121,11 +121,11 @@ namespace UnityEngine
             {
                 if (!mb.gameObject.activeInHierarchy) continue;
                 mb.mStarted = true;
-                SendMessageTo(mb, "Start", null, false);
+                SendMessageTo(mb, "Start", null);
             }
             foreach (var mb in behaviours.Where(b => b.mStarted && b.gameObject.activeInHierarchy))
             {
-                SendMessageTo(mb, "Update", null, false);
+                SendMessageTo(mb, "Update", null);
             }
 
             foreach (var co in mCoroutines.ToArray())
@@ -176,13 +176,13 @@ namespace UnityEngine
         {
             if (mb.mAwoken || !mb.gameObject.activeInHierarchy) return;
             mb.mAwoken = true;
-            SendMessageTo(mb, "Awake", null, false);
+            SendMessageTo(mb, "Awake", null);
         }
 
         internal static void Deactivated(GameObject go)
         {
             var objects = new HashSet<GameObject>(go.Subtree(false));
-            mCoroutines.RemoveAll(c => objects.Contains(c.Owner.gameObject) && !c.Owner.gameObject.activeInHierarchy);
+            mCoroutines.RemoveAll(c => objects.Contains(c.Owner.gameObject) && (!c.Owner.gameObject.activeInHierarchy || c.Owner.gameObject.mDestroyed));
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -220,7 +220,7 @@ namespace UnityEngine
             mCoroutines.Remove(co);
         }
 
-        internal static bool SendMessageTo(Component target, string method, object arg, bool withArg)
+        internal static bool SendMessageTo(Component target, string method, object arg)
         {
             var key = (target.GetType(), method);
             if (!mMethods.TryGetValue(key, out var m))
@@ -389,7 +389,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value)
         {
             bool found = false;
-            foreach (var c in Components.ToList()) found |= Player.SendMessageTo(c, methodName, value, true);
+            foreach (var c in Components.ToList()) found |= Player.SendMessageTo(c, methodName, value);
             if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
         }
 
@@ -493,7 +493,7 @@ namespace UnityEngine
         /// <summary>Calls the method by name after the seconds, even if the object was hidden meanwhile.</summary>
         public void Invoke(string methodName, float time)
         {
-            Player.Schedule(time, () => Player.SendMessageTo(this, methodName, null, false), this, methodName);
+            Player.Schedule(time, () => Player.SendMessageTo(this, methodName, null), this, methodName);
         }
 
         public void CancelInvoke(string methodName)
@@ -626,7 +626,6 @@ namespace UnityEngine
     {
         public int width = 1;
         public int height = 1;
-        internal byte[] mData;
     }
 
     public class Sprite : Object
