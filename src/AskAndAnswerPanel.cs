@@ -628,6 +628,7 @@ public class AskAndAnswerPanel : MonoBehaviour, IUser, IGameData, GameTabPanel.I
             questionModel.play_url = reader.GetString(reader.GetOrdinal("play_url"));
             break;
         }
+        reader.Close();
         return questionModel;
     }
 
@@ -643,6 +644,7 @@ public class AskAndAnswerPanel : MonoBehaviour, IUser, IGameData, GameTabPanel.I
             // FormatException.
             idArr.Add(reader.GetString(reader.GetOrdinal("question_id")));
         }
+        reader.Close();
 
         var rtArr = new int[idArr.Count];
         for (int i = 0; i < idArr.Count; i++)

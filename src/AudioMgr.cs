@@ -77,6 +77,8 @@ public class AudioMgr : MonoBehaviour
     // 播放问题和间隔循环
     public void PlayQuestionAndIntervalLoop(string audioPath, float intervalS)
     {
+        // One loop at a time: a loop still waiting, even for the same path, ends here.
+        StopAllCoroutines();
         mCurPlayTag = audioPath;
         var mQuestionClipTime = 0.0f;
         // While paused, no clip plays and the length counts as 0, so the loop only waits the
@@ -94,8 +96,8 @@ public class AudioMgr : MonoBehaviour
     // 当播放问题和间隔循环调用时
     protected void PlayQuestionAndIntervalLoopCall(string audioPath, float intervalS)
     {
-        // mCurPlayTag works as a cancel token: StopQuestion or a new question changes it, so stale
-        // coroutines end without replaying.
+        // mCurPlayTag works as a cancel token: StopQuestion clears it, so a stopped loop ends
+        // without replaying.
         if (audioPath != mCurPlayTag)
         {
             return;

@@ -20,7 +20,7 @@ public class CommonDialogView : MonoBehaviour
 
     protected Action mOkCallback;
 
-    private void Start()
+    private void Awake()
     {
         Reset();
     }

@@ -153,14 +153,14 @@ public class GameData
                 if( response != null && response.Code == 0)
                 {
                    // The local number moves only after the server accepts; on a null or failed
-                   // response it stays unchanged, and the callback still receives the current
+                   // response it stays unchanged, and the callback reports false with the current
                    // value.
                    CurQuestionNumber = CurQuestionNumber + val;
                    finishCallback?.Invoke(true,CurQuestionNumber);  
                 }
                 else
                 {
-                    finishCallback?.Invoke(true,CurQuestionNumber);
+                    finishCallback?.Invoke(false,CurQuestionNumber);
                 }
             });
     }
@@ -438,8 +438,8 @@ public class GameData
             (HttpUtils.HttpResponse<CustomWithdrawHistoryData> response) =>
         {
 
-            // When the response is null or its Code is non-zero, the callback is never invoked, so
-            // TryLoopQueryWithdrawFinish stops polling at that point.
+            // When the response is null or its Code is non-zero, the callback reports false, so
+            // TryLoopQueryWithdrawFinish polls again.
             if (response != null && response.Code == 0)
             {
                 // Any non-zero payStatus counts as paid; the per-withdrawal info is refreshed
@@ -463,6 +463,10 @@ public class GameData
                     callback?.Invoke(false);
                 }
             }
+            else
+            {
+                callback?.Invoke(false);
+            }
         });
 	}
 	
@@ -484,8 +488,7 @@ public class GameData
 			else
 			{
 				// Each unsuccessful check schedules a fresh call after waitS seconds, so polling
-				// repeats with no limit until QueryWithdrawFinish reports true or stops calling
-				// back.
+				// repeats with no limit until QueryWithdrawFinish reports true.
 				LateExe.Executer executer = new LateExe.Executer(this);
 				executer.DelayExecute(waitS, (object[] args) =>
 				{

@@ -325,8 +325,7 @@ public class MePanel : MonoBehaviour, IUser, IGameData, GameTabPanel.IGameTabAct
 
         if (customWithdrawData.require_level > Singleton<SessionHelper>.singleton.User.UserLV)
         {
-            // The toast always states level 30, whatever require_level is.
-            ToastManager.GetInstance().CreatToast(string.Format("该档位需要达到30级可领取，当前{0}级，继续努力", Singleton<SessionHelper>.singleton.User.UserLV));
+            ToastManager.GetInstance().CreatToast(string.Format("该档位需要达到{0}级可领取，当前{1}级，继续努力", customWithdrawData.require_level, Singleton<SessionHelper>.singleton.User.UserLV));
             return;
         }
         Singleton<SessionHelper>.singleton.AccountWithdrawApply(mCurCustomWithdrawLevelItem.levelId, (isSuccess, withdrawId) =>

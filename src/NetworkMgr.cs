@@ -385,11 +385,10 @@ public class NetworkMgr
         }
         SendPost<UpdateGameStatusModel>(Consts.AES_KEY, "/queryGameStatus", pars, (response) =>
         {
-            // If the server returns a JSON null here, dataDict is swapped for an empty dictionary,
-            // so the loop is skipped and the callback still runs. A value that does not parse
-            // makes Int32.Parse or bool.Parse throw, which ends the loop early and skips the
-            // callback.
-            Dictionary<string, string> dataDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Data.data);
+            // A refused or failed query, or a JSON null, leaves dataDict empty, so the loop is
+            // skipped and the callback still runs. A value that does not parse makes Int32.Parse
+            // or bool.Parse throw, which ends the loop early and skips the callback.
+            Dictionary<string, string> dataDict = response?.Data?.data == null ? null : JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Data.data);
             if (dataDict == null) dataDict = new Dictionary<string, string>();
             Debug.Log("NetworkMgr DoWithdrawInfoOne logic dataDict:" + dataDict);
             // Keys that match none of the status types below are ignored. Each matching key

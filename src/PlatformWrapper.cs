@@ -94,7 +94,7 @@ public class PlatformWrapper : MonoBehaviour
     public void PreLoadAd(string[] posIds)
     {
         Debug.Log("PlatformWrapper:PreLoadAd");
-        mJar.CallStatic<AndroidJavaObject>("GetIns").Call<string>("PreLoadAd", posIds);
+        mJar.CallStatic<AndroidJavaObject>("GetIns").Call<string>("PreLoadAd", (object)posIds);
     }
 
     public long ShowAd(string posId, string tag = null)

@@ -137,7 +137,7 @@ public class SessionHelper : Singleton<SessionHelper>
 
     public void DoWithdraw()
     {
-        if (Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSize <= Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSizeLevel)
+        if (Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSize < Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSizeLevel)
         {
             ToastManager.GetInstance().CreatToast(string.Format("还差{0}道题,即可提现", Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSizeLevel - Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSize));
         }
@@ -307,7 +307,7 @@ public class SessionHelper : Singleton<SessionHelper>
             .DoAccountWithdrawApply(levelId, Singleton<SessionHelper>.singleton.RawData.GetWithdrawRuleModel().withdrawId,
             (HttpUtils.HttpResponse<object> response) =>
             {
-                if (response != null && response.Code != 0)
+                if (response == null || response.Code != 0)
                 {
                     finishCallback?.Invoke(false, "");
                 }

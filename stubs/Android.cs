@@ -49,9 +49,10 @@ namespace UnityEngine
         internal static object Call(Type type, object target, string methodName, object[] args)
         {
             var method = type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance).First(m => m.Name == methodName);
-            // A Java array argument arrives spread over the params array, as it does through Unity's bridge.
-            var pars = method.GetParameters().Length == args.Length ? args : new object[] { args };
-            return method.Invoke(target, pars);
+            // As through Unity's bridge, an array passed as the params array itself arrives spread
+            // over it, one argument an element, and finds no Java method of that many arguments.
+            if (method.GetParameters().Length != args.Length) throw new Exception("NoSuchMethodError: " + methodName + " with " + args.Length + " arguments");
+            return method.Invoke(target, args);
         }
 
         internal static T Convert<T>(object value)
@@ -99,7 +100,7 @@ namespace com.unity3d.player
             Debug.Log("[android] InitAdSDK " + appId + " " + channel);
         }
 
-        public string PreLoadAd(object[] posIds)
+        public string PreLoadAd(string[] posIds)
         {
             Debug.Log("[android] PreLoadAd " + string.Join(",", posIds));
             return "";

@@ -130,7 +130,7 @@ namespace UnityEngine
 
             foreach (var co in mCoroutines.ToArray())
             {
-                if (co.WaitOp != null ? !co.WaitOp.isDone : co.WaitUntil > Time + 1e-6) continue;
+                if (!mCoroutines.Contains(co) || (co.WaitOp != null ? !co.WaitOp.isDone : co.WaitUntil > Time + 1e-6)) continue;
                 Guard(() =>
                 {
                     try
@@ -192,6 +192,11 @@ namespace UnityEngine
             mCoroutines.Add(co);
             Step(co);
             return new Coroutine();
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner)
+        {
+            mCoroutines.RemoveAll(c => c.Owner == owner);
         }
 
         static void Step(CoroutineState co)
@@ -504,6 +509,11 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Player.StartCoroutine(this, routine);
+        }
+
+        public void StopAllCoroutines()
+        {
+            Player.StopCoroutines(this);
         }
     }
 

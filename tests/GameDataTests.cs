@@ -71,7 +71,7 @@ public class GameDataTests
         TestGame.Start();
         var data = TestGame.Session.GameData;
         bool? called = null;
-        data.UpCurQuestionNumber(1, (ok, number) => called = number == 1);
+        data.UpCurQuestionNumber(1, (ok, number) => called = !ok && number == 1);
         Player.Settle();
         Assert.True(called);
         Assert.Equal(1, data.CurQuestionNumber);

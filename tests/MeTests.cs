@@ -56,6 +56,8 @@ public class MeTests
         Assert.StartsWith("成功提现0.3元", toast);
         Assert.Single(ServerPlayer.withdrawals);
         Assert.Equal("成功提现<color=#D14824>0.3 元</color>", Text("CommonDialogView/txt_content1"));
+        Player.Frame();
+        Assert.True(Shown("CommonDialogView/img_title"));
         Assert.Equal(string.Format("{0:N2}元", Session.User.UserBalance / 100.0f), Text(Me + "/txt_balance"));
 
         Click("CommonDialogView/btn_ok");

@@ -100,6 +100,11 @@ public class ProgressTests
         ServerPlayer.withdrawals[0].payStatus = 1;
         Player.Wait(5);
         Assert.True(paid);
+
+        bool? unknown = null;
+        Session.GameData.QueryWithdrawFinish("0", 0, ok => unknown = ok);
+        Player.Settle();
+        Assert.False(unknown);
     }
 
     [Fact]

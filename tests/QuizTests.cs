@@ -17,6 +17,12 @@ public class QuizTests
         Assert.Equal(2, output.Split("[audio] play 1001").Length - 1);
         Assert.True(Shown(Quiz + "/txt_question") && !Shown(Quiz + "/view_question_mode2"));
         Assert.Equal("0/100", Text(Quiz + "/btn_daily_withdraw/txt_daily_withdraw"));
+        output = Output(() =>
+        {
+            QuizPanel.ShowCurQuestion();
+            Player.Wait(10);
+        });
+        Assert.Equal(2, output.Split("[audio] play 1001").Length - 1);
 
         Answer(true);
         output = Output(() =>

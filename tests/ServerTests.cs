@@ -88,7 +88,9 @@ public class ServerTests
         var lowBalance = Answer<object>(cb => NetworkMgr.GetIns().DoAccountWithdrawApply(2, 1, cb));
         TestGame.Session.User.WXLoginModel.token = "unknown";
         var unknownToken = Answer<WithdrawListInfoModel>(cb => NetworkMgr.GetIns().DoWithdrawInfoOne(Consts.TokenID, cb));
-        foreach (var response in new object[] { wrongKey, unknownResource, lowBalance, unknownToken })
+        TestGame.Session.User.WXLoginModel.userId = 0;
+        var unknownUser = Answer<UpdateGameStatusModel>(cb => NetworkMgr.GetIns().QueryGameStatus(null, cb));
+        foreach (var response in new object[] { wrongKey, unknownResource, lowBalance, unknownToken, unknownUser })
         {
             dynamic r = response;
             Assert.NotEqual(0, (int)r.Code);

@@ -9,6 +9,7 @@ public class StartTests
     {
         var output = Output(() => Start());
         Assert.Contains("onAdShowCallback", output);
+        Assert.Contains("[android] PreLoadAd YOUR_ENCOURAGE_AD_POS_ID,YOUR_INTERSTITIAL_AD_POS_ID", output);
         Assert.True(Shown("AdPanel"));
         Click("AdPanel/btn_skip");
         Assert.True(Shown("PrimatePanel") && !Shown("AdPanel"));
