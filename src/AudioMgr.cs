@@ -80,14 +80,14 @@ public class AudioMgr : MonoBehaviour
         // One loop at a time: a loop still waiting, even for the same path, ends here.
         StopAllCoroutines();
         mCurPlayTag = audioPath;
-        var mQuestionClipTime = 0.0f;
+        var questionClipTime = 0.0f;
         // While paused, no clip plays and the length counts as 0, so the loop only waits the
         // interval and tries again. That lets the question resume after ResumeQuestion.
         if (mQuestionAudioPauseing == false)
         {
-            mQuestionClipTime = PlayQuestion(audioPath).length;
+            questionClipTime = PlayQuestion(audioPath).length;
         }
-        StartCoroutine(StartMethod(audioPath, intervalS + mQuestionClipTime, () =>
+        StartCoroutine(StartMethod(audioPath, intervalS + questionClipTime, () =>
         {
             this.PlayQuestionAndIntervalLoopCall(audioPath, intervalS);
         }));

@@ -390,9 +390,9 @@ public class GameData
         // accepts it; only the callback reports false on failure.
         mTaskItemsStatusData[MakeTaskItemFlagKey(taskFlag)] = isFinished;
         string str = JsonConvert.SerializeObject(mTaskItemsStatusData);  
-        Dictionary<string, string> taskItversParams = new Dictionary<string, string>();
-        taskItversParams[UpdateGameStatusModel.EGameStatusType.TASK_ITEM_STATUS] = str;
-        NetworkMgr.GetIns().UpdateGameStatus(taskItversParams,(HttpUtils.HttpResponse<UpdateGameStatusModel> response)=>
+        Dictionary<string, string> taskItemsParams = new Dictionary<string, string>();
+        taskItemsParams[UpdateGameStatusModel.EGameStatusType.TASK_ITEM_STATUS] = str;
+        NetworkMgr.GetIns().UpdateGameStatus(taskItemsParams,(HttpUtils.HttpResponse<UpdateGameStatusModel> response)=>
         {  
             if( response != null && response.Code == 0)
             {

@@ -336,8 +336,8 @@ public class MePanel : MonoBehaviour, IUser, IGameData, GameTabPanel.IGameTabAct
             {
                 // Withdraw info is refreshed after an 8-second delay. The response callback is
                 // empty, so nothing here uses the result.
-                LateExe.Executer mExecuter = new LateExe.Executer(this);
-                mExecuter.DelayExecute(8f, (x) =>
+                LateExe.Executer executer = new LateExe.Executer(this);
+                executer.DelayExecute(8f, (x) =>
                 {
                     Singleton<SessionHelper>.singleton.RequestWithdrawInfoOne((b, model) =>
                     {

@@ -110,13 +110,13 @@ public class NetworkMgr
         // The coin rule for gamePosId is looked up before the request is built, so the rules must
         // already be loaded in RawData. The ruleId is read straight from the lookup result with no
         // null check.
-        int csRuleId = Singleton<SessionHelper>.singleton.RawData.GetCoinDiscountRuleModel(gamePosId).ruleId;
+        int coinRuleId = Singleton<SessionHelper>.singleton.RawData.GetCoinDiscountRuleModel(gamePosId).ruleId;
 
         Dictionary<string, string> pars = new Dictionary<string, string>();
         {
             pars.Add("appId", Consts.AppId);
             pars.Add("coinNum", coinNum.ToString() ?? "");
-            pars.Add("coinRuleId", csRuleId.ToString() ?? "");
+            pars.Add("coinRuleId", coinRuleId.ToString() ?? "");
             pars.Add("current", "1");
             // The event type is 1 for a reward from a rewarded ad and -1 otherwise.
             pars.Add("eventType", (isAdByEncourage ? 1 : -1).ToString() ?? "");

@@ -141,49 +141,48 @@ public class PlatformWrapper : MonoBehaviour
         return ShowAd(mAdDataDict[TAdType.Interstitial], tag);
     }
 
-    public void onAdLoadFailCallback(string arg1)
+    public void onAdLoadFailCallback(string adIdAndPosId)
     {
-        string[] d = arg1.Split('|');
-        Debug.Log("PlatformWrapper:onAdLoadFailCallback posId:" + arg1);
+        Debug.Log("PlatformWrapper:onAdLoadFailCallback posId:" + adIdAndPosId);
     }
 
-    public void onAdShowCallback(string arg1)
+    public void onAdShowCallback(string adIdAndPosId)
     {
-        string[] d = arg1.Split('|');
-        Debug.Log("PlatformWrapper:onAdShowCallback posId:" + arg1);
+        string[] parts = adIdAndPosId.Split('|');
+        Debug.Log("PlatformWrapper:onAdShowCallback posId:" + adIdAndPosId);
 
-        TAdType adType = GetAdTypeByPosId(d[1]);
+        TAdType adType = GetAdTypeByPosId(parts[1]);
         for (var i = 0; i < mAdInterfaceList.Count; ++i)
         {
-            mAdInterfaceList[i].OnAdShowCallback(long.Parse(d[0]), d[1], adType);
+            mAdInterfaceList[i].OnAdShowCallback(long.Parse(parts[0]), parts[1], adType);
         }
     }
 
-    public void onAdRewardCallback(string arg1)
+    public void onAdRewardCallback(string adIdAndPosId)
     {
-        string[] d = arg1.Split('|');
-        Debug.Log("PlatformWrapper:onAdRewardCallback posId:" + arg1);
+        string[] parts = adIdAndPosId.Split('|');
+        Debug.Log("PlatformWrapper:onAdRewardCallback posId:" + adIdAndPosId);
 
-        TAdType adType = GetAdTypeByPosId(d[1]);
+        TAdType adType = GetAdTypeByPosId(parts[1]);
         for (var i = 0; i < mAdInterfaceList.Count; ++i)
         {
-            mAdInterfaceList[i].OnAdRewardCallback(long.Parse(d[0]), d[1], adType);
+            mAdInterfaceList[i].OnAdRewardCallback(long.Parse(parts[0]), parts[1], adType);
         }
     }
 
-    public void onAdDismissCallback(string arg1)
+    public void onAdDismissCallback(string adIdAndPosId)
     {
-        string[] d = arg1.Split('|');
-        Debug.Log("PlatformWrapper:onAdDismissCallback posId:" + arg1);
+        string[] parts = adIdAndPosId.Split('|');
+        Debug.Log("PlatformWrapper:onAdDismissCallback posId:" + adIdAndPosId);
 
-        TAdType adType = GetAdTypeByPosId(d[1]);
+        TAdType adType = GetAdTypeByPosId(parts[1]);
         if (adType == TAdType.Splash)
         {
             SensorsDataMgr.GetIns().TrackLogin(SensorsDataMgr.LoginStepType.SPLASH_AD);
         }
         for (var i = 0; i < mAdInterfaceList.Count; ++i)
         {
-            mAdInterfaceList[i].OnAdCloseCallback(long.Parse(d[0]), d[1], adType);
+            mAdInterfaceList[i].OnAdCloseCallback(long.Parse(parts[0]), parts[1], adType);
         }
     }
 

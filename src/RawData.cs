@@ -81,25 +81,25 @@ public class RawData
                 mCoinDiscountRuleData = response.Data;
                 
                 //第三步 拿到提现的配置信息对应的档位
-                NetworkMgr.GetIns().DoGetWithdrawRule(((HttpUtils.HttpResponse<System.Collections.Generic.List<WithdrawRuleModel>> r) =>
+                NetworkMgr.GetIns().DoGetWithdrawRule(((HttpUtils.HttpResponse<System.Collections.Generic.List<WithdrawRuleModel>> withdrawResponse) =>
                 {
-                    if(r != null && r.Code == 0)
+                    if(withdrawResponse != null && withdrawResponse.Code == 0)
                     {
-                        mWithdrawRuleData = r.Data;
+                        mWithdrawRuleData = withdrawResponse.Data;
                         
                         //加载token配置信息
-                        NetworkMgr.GetIns().DoGetTokenRule(((HttpUtils.HttpResponse<System.Collections.Generic.List<TokenRuleModel>> o) =>
+                        NetworkMgr.GetIns().DoGetTokenRule(((HttpUtils.HttpResponse<System.Collections.Generic.List<TokenRuleModel>> tokenResponse) =>
                         {
                             
-                            if(o != null && o.Code == 0)
+                            if(tokenResponse != null && tokenResponse.Code == 0)
                             {
-                                mTokenRuleData = o.Data;
+                                mTokenRuleData = tokenResponse.Data;
                                 
                                 // The game-status reply only gates the chain; none of its data is
                                 // stored in this class.
-                                NetworkMgr.GetIns().QueryGameStatus(null,(HttpUtils.HttpResponse<UpdateGameStatusModel> g) =>
+                                NetworkMgr.GetIns().QueryGameStatus(null,(HttpUtils.HttpResponse<UpdateGameStatusModel> statusResponse) =>
                                 {
-                                    if(g != null && g.Code == 0)
+                                    if(statusResponse != null && statusResponse.Code == 0)
                                     {
                                         LoadTaskData(((bool isSuccess,List<TaskSourceData> taskSourceData) =>
                                         {

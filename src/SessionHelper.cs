@@ -158,15 +158,15 @@ public class SessionHelper : Singleton<SessionHelper>
         Color color;
         if (ColorUtility.TryParseHtmlString("#C8E4DC", out color))
         {
-            PTRoundRectGraphic curGameExprocessGraphic = progressTrans.Find("view_process/slider/Background").GetComponent<PTRoundRectGraphic>();
-            curGameExprocessGraphic.color = color;
-            curGameExprocessGraphic._cornerArea = 0.5f;
+            PTRoundRectGraphic backgroundGraphic = progressTrans.Find("view_process/slider/Background").GetComponent<PTRoundRectGraphic>();
+            backgroundGraphic.color = color;
+            backgroundGraphic._cornerArea = 0.5f;
         }
         if (ColorUtility.TryParseHtmlString("#359479", out color))
         {
-            PTRoundRectGraphic curGameExprocessFillGraphic = progressTrans.Find("view_process/slider/Fill Area/Fill").GetComponent<PTRoundRectGraphic>();
-            curGameExprocessFillGraphic.color = color;
-            curGameExprocessFillGraphic._cornerArea = 0.5f;
+            PTRoundRectGraphic fillGraphic = progressTrans.Find("view_process/slider/Fill Area/Fill").GetComponent<PTRoundRectGraphic>();
+            fillGraphic.color = color;
+            fillGraphic._cornerArea = 0.5f;
         }
     }
 
@@ -279,11 +279,11 @@ public class SessionHelper : Singleton<SessionHelper>
         NetworkMgr.GetIns().DoAccountCoinRecord(size, gamePosId, isAdReward, videoLogId, videoTimestamp, (HttpUtils.HttpResponse<float> response) => {
             if (response.Code == 0)
             {
-                NetworkMgr.GetIns().DoWithdrawInfoOne(Consts.TokenID, (HttpUtils.HttpResponse<WithdrawListInfoModel> wRresponse) =>
+                NetworkMgr.GetIns().DoWithdrawInfoOne(Consts.TokenID, (HttpUtils.HttpResponse<WithdrawListInfoModel> wResponse) =>
                 {
-                    if (wRresponse != null && wRresponse.Data != null && wRresponse.Code == 0)
+                    if (wResponse != null && wResponse.Data != null && wResponse.Code == 0)
                     {
-                        User.WithdrawOneInfoModel = wRresponse.Data;
+                        User.WithdrawOneInfoModel = wResponse.Data;
                         finishCallback?.Invoke(true, User.UserBalance);
                     }
                     else
