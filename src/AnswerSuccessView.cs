@@ -155,9 +155,9 @@ public class AnswerSuccessView : MonoBehaviour
         if(mViewType == K_SUCCESS_VIEW_TYPE.RESULT)
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Add(UpdateGameStatusModel.EGameStatusType.CUR_CONTINUOUS_CORRECT_SIZE, Singleton<SessionHelper>.singleton.GameData.UpCurContinuousCorrectSize(1).ToString()??"");
-            dic.Add(UpdateGameStatusModel.EGameStatusType.CUR_CORRECT_SIZE, Singleton<SessionHelper>.singleton.GameData.UpCurCorrectSize(1).ToString() ?? "");
-            dic.Add(UpdateGameStatusModel.EGameStatusType.CUR_LUCKY_DRAW_SIZE, Singleton<SessionHelper>.singleton.GameData.UpCurLuckyDrawSize(1).ToString() ?? "");
+            dic.Add(UpdateGameStatusModel.EGameStatusType.CUR_CONTINUOUS_CORRECT_SIZE, Singleton<SessionHelper>.singleton.GameData.UpCurContinuousCorrectSize(1).ToString());
+            dic.Add(UpdateGameStatusModel.EGameStatusType.CUR_CORRECT_SIZE, Singleton<SessionHelper>.singleton.GameData.UpCurCorrectSize(1).ToString());
+            dic.Add(UpdateGameStatusModel.EGameStatusType.CUR_LUCKY_DRAW_SIZE, Singleton<SessionHelper>.singleton.GameData.UpCurLuckyDrawSize(1).ToString());
             dic.Add(UpdateGameStatusModel.EGameStatusType.CUR_LUCKY_DRAW_SZIE_LEVEL, Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSizeLevel.ToString());
             // The next question is shown even when the server returns a non-zero code; the error
             // is only logged.

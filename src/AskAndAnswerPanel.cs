@@ -615,9 +615,7 @@ public class AskAndAnswerPanel : MonoBehaviour, IUser, IGameData, GameTabPanel.I
         while (reader.Read())
         {
             questionModel = new QuestionModel();
-            var descOrdinal = reader.GetOrdinal("desc");
-            var idOrdinal = reader.GetOrdinal("question_id");
-            questionModel.desc = reader.GetString(descOrdinal);
+            questionModel.desc = reader.GetString(reader.GetOrdinal("desc"));
             // Columns are read as strings and parsed, so every column must hold text and id must
             // parse as an int.
             questionModel.id = int.Parse(reader.GetString(reader.GetOrdinal("id")));
@@ -714,7 +712,7 @@ public class AskAndAnswerPanel : MonoBehaviour, IUser, IGameData, GameTabPanel.I
         int withdrawCurrentSize = Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSizeLevel != Singleton<SessionHelper>.singleton.GameData.UnDrawLuckyDrawSizeLevel ? Singleton<SessionHelper>.singleton.GameData.UnDrawLuckyDrawSizeLevel : Singleton<SessionHelper>.singleton.GameData.CurLuckyDrawSize;
         // With UnDrawLuckyDrawSizeLevel at 0, float division gives NaN or infinity; otherwise, for
         // example, 3/10 fills the slider to 0.3.
-        QuestionContinuousCorrectProcess.value = (float)withdrawCurrentSize / (float)Singleton<SessionHelper>.singleton.GameData.UnDrawLuckyDrawSizeLevel;
+        QuestionContinuousCorrectProcess.value = (float)withdrawCurrentSize / Singleton<SessionHelper>.singleton.GameData.UnDrawLuckyDrawSizeLevel;
         QuestionContinuousCorrectSizeProcessTxt.text = string.Format("{0}/{1}", withdrawCurrentSize, Singleton<SessionHelper>.singleton.GameData.UnDrawLuckyDrawSizeLevel);
         this.SetWithdrawTipQuestionSize((Singleton<SessionHelper>.singleton.GameData.UnDrawLuckyDrawSizeLevel - withdrawCurrentSize));
     }

@@ -389,9 +389,8 @@ public class GameData
         // The local flag changes before the request and stays changed whether or not the server
         // accepts it; only the callback reports false on failure.
         mTaskItemsStatusData[MakeTaskItemFlagKey(taskFlag)] = isFinished;
-        string str = JsonConvert.SerializeObject(mTaskItemsStatusData);  
         Dictionary<string, string> taskItemsParams = new Dictionary<string, string>();
-        taskItemsParams[UpdateGameStatusModel.EGameStatusType.TASK_ITEM_STATUS] = str;
+        taskItemsParams[UpdateGameStatusModel.EGameStatusType.TASK_ITEM_STATUS] = JsonConvert.SerializeObject(mTaskItemsStatusData);
         NetworkMgr.GetIns().UpdateGameStatus(taskItemsParams,(HttpUtils.HttpResponse<UpdateGameStatusModel> response)=>
         {  
             if( response != null && response.Code == 0)

@@ -273,8 +273,8 @@ public class MePanel : MonoBehaviour, IUser, IGameData, GameTabPanel.IGameTabAct
         }
         
         WithdrawConditionTitleTxt.text = string.Format("{0}元提现说明", withdrawLevelItemModel.price);
-        CustomWithdrawPrcess.fillAmount = val / (float)withdrawLevelItemModel.price;
-        CustomWithdrawProcessTxt.text = string.Format("{0}%", Math.Round(val / (float)withdrawLevelItemModel.price * 100, 2));
+        CustomWithdrawPrcess.fillAmount = val / withdrawLevelItemModel.price;
+        CustomWithdrawProcessTxt.text = string.Format("{0}%", Math.Round(val / withdrawLevelItemModel.price * 100, 2));
 
         // This is the tier that OnClickCustomWithdrawBtn acts on.
         mCurCustomWithdrawLevelItem = withdrawLevelItemModel;

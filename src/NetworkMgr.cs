@@ -56,17 +56,17 @@ public class NetworkMgr
         {
             Debug.Log("NetworkMgr DoWXLogin response:" + response);
             // The login fields are persisted only when the response exists and Code is 0.
-            if (response != null) if (response.Code == 0)
-                {
-                    // These PlayerPrefs keys keep the login between sessions, so readers of the
-                    // same keys depend on these names.
-                    PlayerPrefs.SetString("dtwzq_token", response.Data.token);
-                    PlayerPrefs.SetInt("dtwzq_userid", response.Data.userId);
-                    PlayerPrefs.SetString("dtwzq_user_icon", response.Data.avatarUrl);
-                    PlayerPrefs.SetString("dtwzq_user_name", response.Data.nickName);
-                    Debug.Log("222222222222222222222>NetworkMgr userId:" + response.Data.userId.ToString() + ", localUserId:" +
-                              PlayerPrefs.GetInt("dtwzq_userid", 0));
-                }
+            if (response != null && response.Code == 0)
+            {
+                // These PlayerPrefs keys keep the login between sessions, so readers of the
+                // same keys depend on these names.
+                PlayerPrefs.SetString("dtwzq_token", response.Data.token);
+                PlayerPrefs.SetInt("dtwzq_userid", response.Data.userId);
+                PlayerPrefs.SetString("dtwzq_user_icon", response.Data.avatarUrl);
+                PlayerPrefs.SetString("dtwzq_user_name", response.Data.nickName);
+                Debug.Log("222222222222222222222>NetworkMgr userId:" + response.Data.userId.ToString() + ", localUserId:" +
+                          PlayerPrefs.GetInt("dtwzq_userid", 0));
+            }
             callback?.Invoke(response);
         });
     }
@@ -115,11 +115,11 @@ public class NetworkMgr
         Dictionary<string, string> pars = new Dictionary<string, string>();
         {
             pars.Add("appId", Consts.AppId);
-            pars.Add("coinNum", coinNum.ToString() ?? "");
-            pars.Add("coinRuleId", coinRuleId.ToString() ?? "");
+            pars.Add("coinNum", coinNum.ToString());
+            pars.Add("coinRuleId", coinRuleId.ToString());
             pars.Add("current", "1");
             // The event type is 1 for a reward from a rewarded ad and -1 otherwise.
-            pars.Add("eventType", (isAdByEncourage ? 1 : -1).ToString() ?? "");
+            pars.Add("eventType", (isAdByEncourage ? 1 : -1).ToString());
             pars.Add("gamePosId", gamePosId ?? "");
             pars.Add("pageSize", "20");
             pars.Add("timeStamp", Tools.GetTimeStamp());
@@ -127,10 +127,10 @@ public class NetworkMgr
             pars.Add("tpg", "0");
             // The user id here comes from WXLoginModel. The withdrawal and rule calls take it from
             // User.UserId instead.
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.WXLoginModel.userId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.WXLoginModel.userId.ToString());
             pars.Add("token", Singleton<SessionHelper>.singleton.User.WXLoginModel.token ?? "");
-            pars.Add("videoLogId", videoLogId.ToString() ?? "");
-            // Unlike the other fields, videoTimestamp has no ?? "" fallback here, so a null is
+            pars.Add("videoLogId", videoLogId.ToString());
+            // Unlike the other string fields, videoTimestamp has no ?? "" fallback here, so a null is
             // added as it stands.
             pars.Add("videoTimestamp", videoTimestamp);
         }
@@ -151,13 +151,13 @@ public class NetworkMgr
         {
             pars.Add("appId", Consts.AppId);
             pars.Add("current", "1");
-            pars.Add("levelId", levelId.ToString() ?? "");
+            pars.Add("levelId", levelId.ToString());
             pars.Add("pageSize", "20");
             pars.Add("timeStamp", Tools.GetTimeStamp());
             pars.Add("total", "0");
             pars.Add("tpg", "0");
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
-            pars.Add("withdrawId", withdrawId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
+            pars.Add("withdrawId", withdrawId.ToString());
         }
         SendPost<object>(Singleton<SessionHelper>.singleton.User.WXLoginModel.token, "/api/syn/miniGame/account/withdraw/apply", pars, (response) =>
         {
@@ -178,7 +178,7 @@ public class NetworkMgr
             pars.Add("pageSize", "20");
             pars.Add("total", "0");
             pars.Add("tpg", "0");
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
         }
 
         // The coin, token and withdrawal rule lists are keyed with AES_KEY rather than the token,
@@ -202,7 +202,7 @@ public class NetworkMgr
             pars.Add("pageSize", "20");
             pars.Add("tokenId", "");
             pars.Add("tokenName", "");
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
         }
         SendPost<List<TokenRuleModel>>(Consts.AES_KEY, "/api/syn/miniGame/token/list", pars, (response) =>
         {
@@ -246,8 +246,8 @@ public class NetworkMgr
             pars.Add("pageSize", "20");
             pars.Add("total", "0");
             pars.Add("tpg", "0");
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
-            pars.Add("videoLogId", videoLogId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
+            pars.Add("videoLogId", videoLogId.ToString());
             pars.Add("videoTimestamp", videoTimestamp ?? "");
         }
         SendPost<BaseResponseModel>(Singleton<SessionHelper>.singleton.User.WXLoginModel.token, "/api/syn/miniGame/video/record/start", pars, (response) =>
@@ -269,7 +269,7 @@ public class NetworkMgr
             pars.Add("pageSize", "20");
             pars.Add("total", "0");
             pars.Add("tpg", "0");
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
         }
         SendPost<List<WithdrawListInfoModel>>(Singleton<SessionHelper>.singleton.User.WXLoginModel.token, "/api/syn/miniGame/user/token/withdrawInfo", pars, (response) =>
         {
@@ -290,8 +290,8 @@ public class NetworkMgr
             pars.Add("pageSize", "20");
             pars.Add("total", "0");
             pars.Add("tpg", "0");
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
-            pars.Add("tokenId", tokenId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
+            pars.Add("tokenId", tokenId.ToString());
         }
         SendPost<WithdrawListInfoModel>(Singleton<SessionHelper>.singleton.User.WXLoginModel.token ?? "", "/api/syn/miniGame/user/token/withdrawInfo/one", pars, (response) =>
         {
@@ -308,7 +308,7 @@ public class NetworkMgr
         Dictionary<string, string> pars = new Dictionary<string, string>();
         {
             pars.Add("appId", Consts.AppId);
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
         }
         SendPost<List<CustomWithdrawHistoryData>>(Singleton<SessionHelper>.singleton.User.WXLoginModel.token ?? "", "/api/syn/miniGame/account/withdraw/apply/list", pars, (response) =>
         {
@@ -325,8 +325,8 @@ public class NetworkMgr
         Dictionary<string, string> pars = new Dictionary<string, string>();
         {
             pars.Add("appId", Consts.AppId);
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
-            pars.Add("goodId", goodId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
+            pars.Add("goodId", goodId.ToString());
             // The pay type is always sent as 10, and withdrawId is added as it is given, with no
             // null fallback.
             pars.Add("payType", "10");
@@ -353,9 +353,8 @@ public class NetworkMgr
             // the serialized empty object.
             pars.Add("statusType", "3");
             pars.Add("statusValue", "20");
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
-            string data = Newtonsoft.Json.JsonConvert.SerializeObject(args);
-            pars.Add("data", data);
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
+            pars.Add("data", Newtonsoft.Json.JsonConvert.SerializeObject(args));
         }
         // Unlike the account and withdrawal calls, this request goes to SERVER_LOGIC_URL instead
         // of the base URL set in Init, and it is keyed with AES_KEY, not the session token.
@@ -379,9 +378,8 @@ public class NetworkMgr
         }
         Dictionary<string, string> pars = new Dictionary<string, string>();
         {
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
-            string data = Newtonsoft.Json.JsonConvert.SerializeObject(queryKeys);
-            pars.Add("data", data);
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
+            pars.Add("data", Newtonsoft.Json.JsonConvert.SerializeObject(queryKeys));
         }
         SendPost<UpdateGameStatusModel>(Consts.AES_KEY, "/queryGameStatus", pars, (response) =>
         {
@@ -459,12 +457,12 @@ public class NetworkMgr
         Dictionary<string, string> pars = new Dictionary<string, string>();
         {
             pars.Add("appId", Consts.AppId);
-            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString() ?? "");
+            pars.Add("userId", Singleton<SessionHelper>.singleton.User.UserId.ToString());
             pars.Add("resPath", resPath);
         }
         // Resources are requested by path from the logic server, keyed with AES_KEY like the
         // game-status calls.
-        SendPost<ResourceModel>(Consts.AES_KEY ?? "", "/obtainResource", pars, (response) =>
+        SendPost<ResourceModel>(Consts.AES_KEY, "/obtainResource", pars, (response) =>
         {
             Debug.Log("NetworkMgr ObtainResource response:" + response);
             callback?.Invoke(response);
@@ -510,7 +508,7 @@ public class NetworkMgr
         // These common fields go into a separate dictionary from the per-call form fields, so a
         // method that also adds appId or userId to its own fields does not clash with a duplicate
         // key. How the two sets are merged is up to HttpUtils.
-        newPars.Add("userId", Singleton<SessionHelper>.singleton.User.WXLoginModel.userId.ToString() ?? "");
+        newPars.Add("userId", Singleton<SessionHelper>.singleton.User.WXLoginModel.userId.ToString());
         newPars.Add("token", Singleton<SessionHelper>.singleton.User.WXLoginModel.token ?? "");
         // The comparison is exact and case-sensitive: any other value, including "post", is sent
         // as a GET. Only the POST path forwards svrUrl, so a GET always goes to the default base

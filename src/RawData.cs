@@ -71,7 +71,7 @@ public class RawData
     {
         //第二步 拿coin对应的配置信息（1个金币可以转多少token）
 
-        NetworkMgr.GetIns().DoGetCoinRule(((HttpUtils.HttpResponse<System.Collections.Generic.List<CoinDiscountRuleModel>> response) =>
+        NetworkMgr.GetIns().DoGetCoinRule((HttpUtils.HttpResponse<List<CoinDiscountRuleModel>> response) =>
         {
             
             // Each level of the chain checks for a null response and a zero Code before storing
@@ -81,14 +81,14 @@ public class RawData
                 mCoinDiscountRuleData = response.Data;
                 
                 //第三步 拿到提现的配置信息对应的档位
-                NetworkMgr.GetIns().DoGetWithdrawRule(((HttpUtils.HttpResponse<System.Collections.Generic.List<WithdrawRuleModel>> withdrawResponse) =>
+                NetworkMgr.GetIns().DoGetWithdrawRule((HttpUtils.HttpResponse<List<WithdrawRuleModel>> withdrawResponse) =>
                 {
                     if(withdrawResponse != null && withdrawResponse.Code == 0)
                     {
                         mWithdrawRuleData = withdrawResponse.Data;
                         
                         //加载token配置信息
-                        NetworkMgr.GetIns().DoGetTokenRule(((HttpUtils.HttpResponse<System.Collections.Generic.List<TokenRuleModel>> tokenResponse) =>
+                        NetworkMgr.GetIns().DoGetTokenRule((HttpUtils.HttpResponse<List<TokenRuleModel>> tokenResponse) =>
                         {
                             
                             if(tokenResponse != null && tokenResponse.Code == 0)
@@ -101,47 +101,47 @@ public class RawData
                                 {
                                     if(statusResponse != null && statusResponse.Code == 0)
                                     {
-                                        LoadTaskData(((bool isSuccess,List<TaskSourceData> taskSourceData) =>
+                                        LoadTaskData((bool isSuccess,List<TaskSourceData> taskSourceData) =>
                                         {
                                             if (isSuccess)
                                             {
                                                 //第六步 读取升级奖励
                                                 mTaskSourceData = taskSourceData;
                                                 
-                                                LoadPlayerLevelData(((bool levelSuccess,List<CustomPlayerLevelData> data) =>
+                                                LoadPlayerLevelData((bool levelSuccess,List<CustomPlayerLevelData> data) =>
                                                 {
                                                     if (levelSuccess)
                                                     {
                                                         //第七步 读取连对奖励
                                                         mPlayerLevelData = data;
                                                         
-                                                        LoadContinueCorrectRewardData(((bool rewardSuccess,List<CustomContinueCorrectAwardData> continueCorrectRewardData) =>
+                                                        LoadContinueCorrectRewardData((bool rewardSuccess,List<CustomContinueCorrectAwardData> continueCorrectRewardData) =>
                                                         {
                                                             if (rewardSuccess)
                                                             {
                                                                 mContinueCorrectRewardData = continueCorrectRewardData;
 
                                                                 //第五步 获取最近的提现记录数据
-                                                                LoadWithdrawHistoryData(((bool historySuccess,List<CustomWithdrawHistoryData> withdrawHistoryData) => 
+                                                                LoadWithdrawHistoryData((bool historySuccess,List<CustomWithdrawHistoryData> withdrawHistoryData) => 
                                                                 {
                                                                     // The chain's result is the history load's result,
                                                                     // since every earlier step has already succeeded at
                                                                     // this point.
                                                                     finishCallback?.Invoke(historySuccess);
-                                                                }));
+                                                                });
                                                             }
                                                             else
                                                             {
                                                                 finishCallback?.Invoke(false);
                                                             }
-                                                        }));
+                                                        });
                                                     }
                                                     else
                                                     {
                                                         finishCallback?.Invoke(false);
                                                     }
 
-                                                }));
+                                                });
                                                 
                                                 
                                             }
@@ -149,7 +149,7 @@ public class RawData
                                             {
                                                 finishCallback?.Invoke(false);
                                             }
-                                        }));
+                                        });
                                     }
                                     else
                                     {
@@ -163,21 +163,21 @@ public class RawData
                                 finishCallback?.Invoke(false);
                             }
                             
-                        }));
+                        });
                         
                     }
                     else
                     {
                         finishCallback?.Invoke(false);
                     }
-                }));
+                });
             }
             else
             {
                 finishCallback?.Invoke(false);
             }
             
-        }));
+        });
     }
 
     public List<TaskSourceData> LoadTaskData(Action<bool,List<TaskSourceData>> finishCallback)

@@ -51,7 +51,7 @@ public class SessionHelper : Singleton<SessionHelper>
 
     public void LoadData(Action<bool> finishCallback)
     {
-        mRawData.Load((System.Boolean isSuccess) =>
+        mRawData.Load((bool isSuccess) =>
         {
             if (isSuccess)
             {
@@ -263,10 +263,10 @@ public class SessionHelper : Singleton<SessionHelper>
 
         discountPercent /= 100;
 
-        var decimalNum = (int)Math.Pow(10, (double)discountRule.decimalNum);
-        var minCoin = (float)(discountRule.initMinCoin * discountPercent);
-        var maxCoin = (float)(discountRule.initMaxCoin * discountPercent);
-        var randomNormalReward = (float)UnityEngine.Random.Range(minCoin * decimalNum, maxCoin * decimalNum);
+        var decimalNum = (int)Math.Pow(10, discountRule.decimalNum);
+        var minCoin = discountRule.initMinCoin * discountPercent;
+        var maxCoin = discountRule.initMaxCoin * discountPercent;
+        var randomNormalReward = UnityEngine.Random.Range(minCoin * decimalNum, maxCoin * decimalNum);
         randomNormalReward /= decimalNum;
         var resultSize = (float)System.Math.Round(randomNormalReward, discountRule.decimalNum);
         Debug.Log("SessionHelper:CalNormalLevelRewardSize curTotalCoin:" + curTotalCoin + " resultSize:" + resultSize + " randomNormalReward:" + randomNormalReward + " ,discountPercent:" + discountPercent + 
