@@ -394,8 +394,6 @@ public class NetworkMgr
             // only for the keys it returned.
             foreach (KeyValuePair<string, string> pair in dataDict)
             {
-                // Equals is called on the status-type value with the JSON key as the argument, so
-                // the comparison follows that type's Equals, not string equality on the key.
                 if (UpdateGameStatusModel.EGameStatusType.CUR_QUESTION_NUMBER.Equals(pair.Key))
                 {
                     Singleton<SessionHelper>.singleton.GameData.CurQuestionNumber = Int32.Parse(pair.Value);
