@@ -24,15 +24,12 @@ namespace UnityEngine.Networking
         static readonly HttpClient mClient = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         readonly HttpRequestMessage mRequest;
 
-        public string url { get; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 
         UnityWebRequest(HttpMethod method, string uri, HttpContent content = null)
         {
-            url = uri;
             mRequest = new HttpRequestMessage(method, uri) { Content = content };
         }
 
@@ -58,16 +55,15 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new UnityWebRequestAsyncOperation();
             var task = Task.Run(async () =>
             {
                 try
                 {
                     var response = await mClient.SendAsync(mRequest);
-                    responseCode = (long)response.StatusCode;
                     downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
                     result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
-                    error = response.IsSuccessStatusCode ? null : "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                    error = response.IsSuccessStatusCode ? null : "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
                 catch (Exception e)
                 {
@@ -92,7 +88,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class DownloadHandler

@@ -19,11 +19,6 @@ namespace UnityEngine.Events
             mListeners.Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            mListeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (var call in mListeners.ToList()) call();

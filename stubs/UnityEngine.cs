@@ -57,7 +57,6 @@ namespace UnityEngine
             PendingWork.Clear();
             mScheduled.Clear();
             mCoroutines.Clear();
-            Exceptions.Clear();
             PlayerPrefs.Clear();
             Time = 0;
             IsQuit = false;
@@ -249,9 +248,6 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Exceptions that scripts threw; Unity logs each and carries on with the next frame.</summary>
-        public static readonly List<Exception> Exceptions = new List<Exception>();
-
         internal static void Guard(Action action)
         {
             try
@@ -264,9 +260,9 @@ namespace UnityEngine
             }
         }
 
+        // An exception that a script threw: Unity logs it and carries on with the next frame.
         static void Failed(Exception e)
         {
-            Exceptions.Add(e);
             Debug.LogError(e.ToString());
         }
 
@@ -487,7 +483,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
     }
 
     public class MonoBehaviour : Behaviour
@@ -640,11 +635,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture };
+            return new Sprite();
         }
     }
 
@@ -705,12 +698,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random mRandom = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            mRandom = new System.Random(seed);
-        }
+        static readonly System.Random mRandom = new System.Random();
 
         /// <summary>An int from min up to, not including, max.</summary>
         public static int Range(int min, int max)
@@ -739,18 +727,15 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
             if (clip == null) return;
-            isPlaying = true;
             Console.WriteLine("[audio] play " + clip.name + (loop ? " (loop)" : ""));
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 
@@ -792,10 +777,8 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Serialization
 {
+    /// <summary>Only so that the scripts' using compiles: they rename no field.</summary>
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-        }
     }
 }

@@ -74,7 +74,6 @@ namespace GameServer
         readonly List<Player> players = new List<Player>();
         int nextUserId = 10001;
         int nextWithdrawId = 1;
-        HttpListener listener;
 
         public Server()
         {
@@ -100,7 +99,7 @@ namespace GameServer
                 port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
             }
-            listener = new HttpListener();
+            var listener = new HttpListener();
             listener.Prefixes.Add($"http://localhost:{port}/");
             listener.Start();
             var thread = new Thread(() => Serve(listener)) { IsBackground = true, Name = "GameServer" };
@@ -108,20 +107,9 @@ namespace GameServer
             return port;
         }
 
-        public void Stop()
-        {
-            listener?.Close();
-            listener = null;
-        }
-
         public Player FindPlayerByCode(string wxCode)
         {
             lock (gate) return players.Find(p => p.code == wxCode);
-        }
-
-        public Player FindPlayerById(int userId)
-        {
-            lock (gate) return players.Find(p => p.userId == userId);
         }
 
         void Serve(HttpListener l)
